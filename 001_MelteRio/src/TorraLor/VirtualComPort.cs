@@ -129,7 +129,7 @@ namespace TorraLor
 		public VirtualComPort(int polling_cycle)
 		{
 			// The window handle must exist before WM_DEVICECHANGE can be delivered to WndProc.
-			CreateHandle(new CreateParams());
+			CreateHandle(new CreateParams { Caption = "" });
 			this.polling_cycle = polling_cycle;
 		}
 

@@ -160,9 +160,9 @@ namespace TorraLor
         // polling_cycle polling的刷新周期（单位ms)
         public VirtualComPort(int polling_cycle)
         {
-            // A window handle is needed so this object receives WM_DEVICECHANGE in WndProc; an
-            // empty CreateParams is enough for that.
-            this.CreateHandle(new CreateParams());
+            // A window handle is needed so this object receives WM_DEVICECHANGE in WndProc; a
+            // CreateParams with an empty caption is enough for that (Mono rejects a null one).
+            this.CreateHandle(new CreateParams { Caption = "" });
             this.polling_cycle = polling_cycle;
         }
 

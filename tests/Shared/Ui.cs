@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+#if MELTERIO
+using MelteRio;
+#else
+using RalvoTix;
+#endif
+
+// WinForms, the static active port and the one device path do not bear tests running side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Melravel.Tests
+{
+    /// <summary>Starts the program's MainForm as Program.Main does and pumps its message loop.</summary>
+    static class Ui
+    {
+#if MELTERIO
+        public const string Title = "Melravel USB2 COM Test V 8.0a-64";
+#else
+        public const string Title = "Melravel USB2 COM Test V10";
+#endif
+        static bool started;
+
+        public static MainForm Start()
+        {
+            if (!started)
+            {
+                Application.EnableVisualStyles();
+                Application.SetCompatibleTextRenderingDefault(false);
+                started = true;
+            }
+            MainForm form = new MainForm();
+            form.Show();
+            Pump(100);
+            return form;
+        }
+
+        public static T Get<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Pumps the message loop until the condition holds or the time is up.</summary>
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > milliseconds)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static void Pump(int milliseconds)
+        {
+            WaitFor(() => false, milliseconds);
+        }
+
+        /// <summary>Closes the form as the user would, then releases the trace file it opened.</summary>
+        public static void Close(Form form)
+        {
+            if (!form.IsDisposed)
+                form.Close();
+            Debug.Close();
+        }
+    }
+}
