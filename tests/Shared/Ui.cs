@@ -33,7 +33,9 @@ namespace Melravel.Tests
                 Application.SetCompatibleTextRenderingDefault(false);
                 started = true;
             }
-            MainForm form = new MainForm();
+            MainForm form = null;
+            string message = MessageBoxText(() => form = new MainForm());
+            Assert.True(message == null, "MainForm showed at start: " + message);
             form.Show();
             Pump(100);
             return form;
@@ -47,6 +49,13 @@ namespace Melravel.Tests
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Raises the control's Click event, as a click of the mouse does.</summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+            Pump(100);
         }
 
         /// <summary>Pumps the message loop until the condition holds or the time is up.</summary>
@@ -66,6 +75,30 @@ namespace Melravel.Tests
         public static void Pump(int milliseconds)
         {
             WaitFor(() => false, milliseconds);
+        }
+
+        /// <summary>Runs the action, closes the message box that it shows and returns the box's text.</summary>
+        public static string MessageBoxText(Action action)
+        {
+            string text = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open.GetType().Name == "MessageBoxForm")
+                    {
+                        timer.Stop();
+                        text = Field<string>(open, "msgbox_text");
+                        open.Close();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            action();
+            timer.Dispose();
+            return text;
         }
 
         /// <summary>Closes the form as the user would, then releases the trace file it opened.</summary>
