@@ -11,16 +11,16 @@ using RalvoTix;
 
 namespace Melravel.Tests
 {
-    /// <summary>The jobs that need a reader: the stand-in is plugged in before MainForm starts.</summary>
-    public class ReaderTests : IDisposable
+    /// <summary>For the jobs that need a reader: the stand-in is plugged in before MainForm starts.</summary>
+    public abstract class WithReader : IDisposable
     {
-        const string Frame = "01 02 03 04 05 0A 1B 08 09";
-        const string OtherFrame = "11 12 13 14 15 00 FF 18 19";
+        protected const string Frame = "01 02 03 04 05 0A 1B 08 09";
+        protected const string OtherFrame = "11 12 13 14 15 00 FF 18 19";
 
-        readonly WaiterLockReader reader = new WaiterLockReader();
-        readonly MainForm form;
+        protected readonly WaiterLockReader reader = new WaiterLockReader();
+        protected readonly MainForm form;
 
-        public ReaderTests()
+        protected WithReader()
         {
             reader.Plug();
             try
@@ -40,31 +40,34 @@ namespace Melravel.Tests
             reader.Unplug();
         }
 
-        string Text(string name)
+        protected string Text(string name)
         {
             return Ui.Get<Control>(form, name).Text;
         }
 
-        string[] LogLines()
+        protected string[] LogLines()
         {
             return Text("textBox1").Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
-        ComboBox Ports
+        protected ComboBox Ports
         {
             get { return Ui.Get<ComboBox>(form, "cbComPort"); }
         }
 
-        Timer PollTimer
+        protected Timer PollTimer
         {
             get { return Ui.Field<Timer>(form, "timer1"); }
         }
 
-        void Check(string radioButton)
+        protected void Check(string radioButton)
         {
             Ui.Get<RadioButton>(form, radioButton).Checked = true;
         }
+    }
 
+    public class ReaderTests : WithReader
+    {
         [Fact]
         public void Start_lists_the_reader_connects_to_it_and_starts_polling()
         {

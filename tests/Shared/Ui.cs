@@ -48,7 +48,12 @@ namespace Melravel.Tests
 
         public static T Field<T>(object owner, string name)
         {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            for (Type type = owner.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (field != null)
+                    return (T)field.GetValue(owner);
+            }
         }
 
         /// <summary>Raises the control's Click event, as a click of the mouse does.</summary>
@@ -77,20 +82,23 @@ namespace Melravel.Tests
             WaitFor(() => false, milliseconds);
         }
 
-        /// <summary>Runs the action, closes the message box that it shows and returns the box's text.</summary>
-        public static string MessageBoxText(Action action)
+        /// <summary>
+        /// Runs the action and answers the modal form of Mono's type formType that it shows, from a
+        /// timer that runs in the modal loop. Returns whether such a form was shown.
+        /// </summary>
+        public static bool Answer(string formType, Action<Form> answer, Action action)
         {
-            string text = null;
+            bool shown = false;
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (sender, e) =>
             {
                 foreach (Form open in Application.OpenForms)
                 {
-                    if (open.GetType().Name == "MessageBoxForm")
+                    if (open.GetType().Name == formType)
                     {
                         timer.Stop();
-                        text = Field<string>(open, "msgbox_text");
-                        open.Close();
+                        shown = true;
+                        answer(open);
                         return;
                     }
                 }
@@ -98,7 +106,27 @@ namespace Melravel.Tests
             timer.Start();
             action();
             timer.Dispose();
+            return shown;
+        }
+
+        /// <summary>Runs the action, closes the message box that it shows and returns the box's text.</summary>
+        public static string MessageBoxText(Action action)
+        {
+            string text = null;
+            Answer("MessageBoxForm", box => { text = Field<string>(box, "msgbox_text"); box.Close(); }, action);
             return text;
+        }
+
+        /// <summary>Runs the action and answers the save dialog that it shows with the file name.</summary>
+        public static void SaveAs(string fileName, Action action)
+        {
+            bool shown = Answer("DialogForm", form =>
+            {
+                FileDialog dialog = Field<FileDialog>(form, "owner");
+                Field<ComboBox>(dialog, "fileNameComboBox").Text = fileName;
+                Field<Button>(dialog, "openSaveButton").PerformClick();
+            }, action);
+            Assert.True(shown, "No save dialog was shown");
         }
 
         /// <summary>Closes the form as the user would, then releases the trace file it opened.</summary>

@@ -105,9 +105,8 @@ namespace TorraLor
 			if ((int)m.WParam == DBT_DEVNODES_CHANGED)
 			{
 				string ports = getConnectedWaiterLockPorts();
-				// Substring test on the ";"-joined list, so "COM1" also matches when only "COM10"
-				// is present and the unplug goes unnoticed.
-				if (!ports.Contains(gActiveComPortObject.PortName))
+				// Whole entries of the ";"-joined list, so "COM1" is gone even while "COM10" is present.
+				if (!ports.Split(';').Contains(gActiveComPortObject.PortName))
 				{
 					try
 					{

@@ -125,10 +125,9 @@ namespace TorraLor
             {
                 case DBT_DEVNODES_CHANGED:
                     string allPorts = getConnectedWaiterLockPorts();
-                    // Only a substring test on the ";"-joined list, so a port name that is a
-                    // prefix of another found port (e.g. "COM1" inside "COM12;") counts as still
-                    // connected.
-                    if (allPorts.Contains(gActiveComPortObject.PortName))
+                    // Whole entries of the ";"-joined list, so a port name that is a prefix of
+                    // another found port (e.g. "COM1" beside "COM12") is not taken for it.
+                    if (Array.IndexOf(allPorts.Split(';'), gActiveComPortObject.PortName) >= 0)
                     {
                         break;
                     }
