@@ -10,7 +10,7 @@ namespace System.Management
 {
     public class ManagementObjectSearcher
     {
-        public static readonly string SerialPortTable = Path.Combine(Path.GetTempPath(), "Win32_SerialPort.txt");
+        private static readonly string SerialPortTable = Path.Combine(Path.GetTempPath(), "Win32_SerialPort.txt");
 
         private readonly string query;
 

@@ -14,8 +14,8 @@ namespace WaiterLock
 {
     public class WaiterLockReader : IDisposable
     {
-        public const string PnpDeviceId = @"USB\VID_04D8&PID_FDD3\WAITERLOCK";
-        public static readonly string SerialPortTable = Path.Combine(Path.GetTempPath(), "Win32_SerialPort.txt");
+        const string PnpDeviceId = @"USB\VID_04D8&PID_FDD3\WAITERLOCK";
+        static readonly string SerialPortTable = Path.Combine(Path.GetTempPath(), "Win32_SerialPort.txt");
 
         const int O_RDWR = 2, O_NOCTTY = 0x100, POLLIN = 1;
 
