@@ -117,11 +117,14 @@ namespace Melravel.Tests
         [Fact]
         public void Close_stops_polling_and_closes_the_port()
         {
+            var vcp = Ui.Field<VirtualComPort>(form, "vcp");
             form.Close();
 
             Assert.False(PollTimer.Enabled);
             Assert.False(VirtualComPort.gActiveComPortObject.IsOpen);
             Assert.True(form.IsDisposed);
+            // The finalizer runs as the program ends; under Mono its DestroyHandle threw there.
+            typeof(VirtualComPort).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vcp, null);
         }
     }
 }

@@ -134,7 +134,8 @@ namespace TorraLor
 
 		~VirtualComPort()
 		{
-			DestroyHandle();
+			// Mono's X11 driver casts every window it destroys to a control's window, so it throws here.
+			try { DestroyHandle(); } catch (InvalidCastException) { }
 		}
 
 		public bool OpenComPort(string portName, ref string errorMsg)

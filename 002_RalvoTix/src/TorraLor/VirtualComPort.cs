@@ -168,7 +168,8 @@ namespace TorraLor
         // destory虚拟com port
         ~VirtualComPort()
         {
-            this.DestroyHandle();
+            // Mono's X11 driver casts every window it destroys to a control's window, so it throws here.
+            try { this.DestroyHandle(); } catch (InvalidCastException) { }
         }
 
         // 打开串口
