@@ -73,13 +73,14 @@ namespace Melravel.Tests
             var vcp = Ui.Field<VirtualComPort>(form, "vcp");
             string disconnected = null;
             vcp.PortDisconnectedEvent += port => disconnected = port;
+            var active = VirtualComPort.gActiveComPortObject;
             reader.Unplug();
 
             string message = DeviceChange(vcp);
 
             Assert.Equal(reader.PortName, disconnected);
             Assert.StartsWith("Ein Stiftschloss wurde", message);
-            Assert.False(VirtualComPort.gActiveComPortObject.IsOpen);
+            Assert.False(active.IsOpen);
             Assert.False(PollTimer.Enabled);
             Assert.True(form.IsDisposed);
         }

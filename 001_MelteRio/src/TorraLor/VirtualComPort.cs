@@ -117,10 +117,14 @@ namespace TorraLor
 					{
 						Debug.WriteLine("Dev Handler Changed: Error on Closing Com Port " + ex.Message);
 					}
+					// Cleared before the event, so further device changes for this unplug find no
+					// port to watch and raise no second event.
+					string portName = gActiveComPortObject.PortName;
+					gActiveComPortObject = null;
 					// The event is raised even when Close threw, so listeners learn of the unplug
 					// regardless.
 					if (PortDisconnectedEvent != null)
-						PortDisconnectedEvent(gActiveComPortObject.PortName);
+						PortDisconnectedEvent(portName);
 				}
 			}
 		}

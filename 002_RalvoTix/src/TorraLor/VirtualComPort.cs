@@ -142,12 +142,16 @@ namespace TorraLor
                     catch (Exception)
                     { }
 
+                    // Cleared before the event, so further device changes for this unplug find no
+                    // port to watch and raise no second event.
+                    string portName = gActiveComPortObject.PortName;
+                    gActiveComPortObject = null;
+
                     // 出发disconnected事件
                     if (PortDisconnectedEvent != null)
                     {
-                        // Raised even if Close threw, so listeners always learn the port is gone;
-                        // the name is still readable after Close.
-                        PortDisconnectedEvent(gActiveComPortObject.PortName);
+                        // Raised even if Close threw, so listeners always learn the port is gone.
+                        PortDisconnectedEvent(portName);
                     }
 
                     break;
