@@ -409,9 +409,10 @@ namespace MelteRio
                 try
                 {
                     SaveFile = saveFileDialog1.FileName;
-                    TextWriter writer = new StreamWriter(SaveFile);
-                    writer.Write(textBox1.Text);
-                    writer.Close();
+                    using (TextWriter writer = new StreamWriter(SaveFile))
+                    {
+                        writer.Write(textBox1.Text);
+                    }
                     oldENQ1Num = "";
                     oldENQ9Num = "";
                 }

@@ -434,9 +434,10 @@ namespace RalvoTix
                 try
                 {
                     String fullPath = sfd.FileName;
-                    TextWriter tw = new StreamWriter(fullPath);
-                    tw.Write(textBox1.Text);
-                    tw.Close();
+                    using (TextWriter tw = new StreamWriter(fullPath))
+                    {
+                        tw.Write(textBox1.Text);
+                    }
 
                     // Clearing the last frames makes the next reading of each type appear in the
                     // log again, even if it is unchanged.
