@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 
 namespace System.Management
 {
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private static readonly string SerialPortTable = Path.Combine(Path.GetTempPath(), "Win32_SerialPort.txt");
 
@@ -36,9 +36,13 @@ namespace System.Management
             }
             return new ManagementObjectCollection(devices);
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectCollection : IEnumerable<ManagementObject>
+    public class ManagementObjectCollection : IEnumerable<ManagementObject>, IDisposable
     {
         private readonly List<ManagementObject> objects;
 
@@ -55,6 +59,10 @@ namespace System.Management
         Collections.IEnumerator Collections.IEnumerable.GetEnumerator()
         {
             return GetEnumerator();
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -71,14 +71,17 @@ namespace TorraLor
 			try
 			{
 				string pnpDeviceId = string.Empty;
-				ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_SerialPort");
-				foreach (ManagementObject serialPort in searcher.Get())
+				using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_SerialPort"))
+				using (ManagementObjectCollection serialPorts = searcher.Get())
 				{
-					if (serialPort["DeviceID"].ToString().Equals(portName))
+					foreach (ManagementObject serialPort in serialPorts)
 					{
-						pnpDeviceId = serialPort["PNPDeviceID"].ToString();
-						if (pnpDeviceId.Contains(Melravel_VID_PID))
-							return true;
+						if (serialPort["DeviceID"].ToString().Equals(portName))
+						{
+							pnpDeviceId = serialPort["PNPDeviceID"].ToString();
+							if (pnpDeviceId.Contains(Melravel_VID_PID))
+								return true;
+						}
 					}
 				}
 				return false;

@@ -66,21 +66,22 @@ namespace TorraLor
 
                 // Searches every Win32_SerialPort entry once per port name, so a full scan costs
                 // one WMI query per port.
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_SerialPort");
-                ManagementObjectCollection collection = searcher.Get();
-
-                foreach (ManagementObject obj in collection)
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_SerialPort"))
+                using (ManagementObjectCollection collection = searcher.Get())
                 {
-                    // A port is a reader only when its PNPDeviceID contains the Melravel VID/PID;
-                    // a WMI failure, including a null property, reads as "not a reader".
-                    if (obj["DeviceID"].ToString().Equals(portName))
+                    foreach (ManagementObject obj in collection)
                     {
-                        pnpDeviceId = obj["PNPDeviceID"].ToString();
-
-                        // Melravel USB串口的VID和PID
-                        if (pnpDeviceId.Contains(Melravel_VID_PID))
+                        // A port is a reader only when its PNPDeviceID contains the Melravel VID/PID;
+                        // a WMI failure, including a null property, reads as "not a reader".
+                        if (obj["DeviceID"].ToString().Equals(portName))
                         {
-                            return true;
+                            pnpDeviceId = obj["PNPDeviceID"].ToString();
+
+                            // Melravel USB串口的VID和PID
+                            if (pnpDeviceId.Contains(Melravel_VID_PID))
+                            {
+                                return true;
+                            }
                         }
                     }
                 }
