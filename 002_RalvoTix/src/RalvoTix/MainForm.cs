@@ -12,8 +12,8 @@ namespace RalvoTix
     {
         const int POLLING_CYCLE = 300;
 
-        TorraLor.VirtualComPort.TransmitMode gReadingMode;
-        TorraLor.VirtualComPort.TransmitMode gLastReadingMode;
+        VirtualComPort.TransmitMode gReadingMode;
+        VirtualComPort.TransmitMode gLastReadingMode;
         Boolean gPolling;
 
         VirtualComPort vcp;
@@ -94,8 +94,7 @@ namespace RalvoTix
         private Boolean parseString(ref String receivedText, ref String text, VirtualComPort.TransmitMode mode, ref Int32 parsingState)
         {
             Int32 receivedTextLength;
-            VirtualComPort.TransmitMode m = mode;
-            switch (m)
+            switch (mode)
             {
                 case VirtualComPort.TransmitMode.Polling_ENQ1:
                 case VirtualComPort.TransmitMode.Polling_ENQ9:
@@ -130,8 +129,7 @@ namespace RalvoTix
             Byte msb, lsb;
             Int32 ENQ9num;
 
-            VirtualComPort.TransmitMode m = mode;
-            switch (m)
+            switch (mode)
             {
                 case VirtualComPort.TransmitMode.Standard:
 
