@@ -233,7 +233,7 @@ namespace MelteRio
             gReadingMode = VirtualComPort.TransmitMode.Polling_ENQ1;
             if (gPolling)
             {
-                gReadingMode = VirtualComPort.TransmitMode.Polling_ENQ1; ;
+                gReadingMode = VirtualComPort.TransmitMode.Polling_ENQ1;
                 rbENQ1.Enabled = true;
                 rbENQ9.Enabled = true;
                 rbENQ1_ENQ9.Enabled = true;
@@ -397,7 +397,6 @@ namespace MelteRio
         private void butSaveToFile_Click(object sender, EventArgs e)
         {
             timer1.Stop();
-            string SaveFile;
 
             SaveFileDialog saveFileDialog1 = new SaveFileDialog();
             saveFileDialog1.Filter = "txt files (*.txt)|*.txt|All files (*.*)|*.*";
@@ -408,8 +407,7 @@ namespace MelteRio
             {
                 try
                 {
-                    SaveFile = saveFileDialog1.FileName;
-                    using (TextWriter writer = new StreamWriter(SaveFile))
+                    using (TextWriter writer = new StreamWriter(saveFileDialog1.FileName))
                     {
                         writer.Write(textBox1.Text);
                     }
