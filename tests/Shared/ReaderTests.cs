@@ -11,7 +11,7 @@ using RalvoTix;
 
 namespace Melravel.Tests
 {
-    /// <summary>For the jobs that need a reader: the stand-in is plugged in before MainForm starts.</summary>
+    /// <summary>For the tests that need a reader: the stand-in is plugged in before MainForm starts.</summary>
     public abstract class WithReader : IDisposable
     {
         protected const string Frame = "01 02 03 04 05 0A 1B 08 09";
